@@ -131,11 +131,11 @@ namespace Idea.Conveyor.Core.Helpers
 
             var port = ControllerService.GetInputPort(input.DeviceType, input.DeviceIndex, input.Address);
             // UpperMask feeds the left state and LowerMask the right state. FixtureClampState
-            // receives them in that order.
+            // takes the lower clamp first, so they are handed over as (right, left).
             bool leftState = (byte)(port & input.UpperMask) == input.UpperMask;
             bool rightState = (byte)(port & input.LowerMask) == input.LowerMask;
 
-            return new FixtureClampState(leftState, rightState);
+            return new FixtureClampState(rightState, leftState);
         }
 
         public void InvokeLoadScriptFromService()

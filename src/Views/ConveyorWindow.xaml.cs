@@ -12,5 +12,9 @@ public partial class ConveyorWindow : MetroWindow
     public ConveyorWindow()
     {
         InitializeComponent();
+        var viewModel = new ConveyorWindowViewModel();
+        DataContext = viewModel;
+        Loaded += (_, _) => viewModel.OnLoadedCommand.Execute();
+        Closed += (_, _) => viewModel.OnClosedCommand.Execute();
     }
 }
