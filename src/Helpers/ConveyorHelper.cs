@@ -81,15 +81,19 @@ public static class ConveyorHelper
 
 		controller.SetIndeterminate();
 
-		await conveyorService.AdjustConveyorLengthAsync(provider);
+		// The progress dialog is closed whether the adjustment succeeds, fails or throws.
+		try
+		{
+			await conveyorService.AdjustConveyorLengthAsync(provider);
 
-		// The progress dialog is closed before throwing, so it does not stay open on failure.
-		if (!await conveyorService.VerifyConveyorLengthAsync(provider))
+			if (!await conveyorService.VerifyConveyorLengthAsync(provider))
+			{
+				throw new InvalidOperationException("Conveyor adjustment failed, cannot proceed");
+			}
+		}
+		finally
 		{
 			await controller.CloseAsync();
-			throw new InvalidOperationException("Conveyor adjustment failed, cannot proceed");
 		}
-
-		await controller.CloseAsync();
 	}
 }
