@@ -20,6 +20,7 @@ namespace Idea.Conveyor.Core.Extensions
         private const int RAM_ADDR_CONNECTOR_REMOVE_DELAY = 9;
 
         private const int RAM_ADDR_F1 = 241;
+        private const int F1_WAIT_TIMEOUT_MS = 30000;
 
         public const uint SM_SIGNAL_ASK_FOR_F1_MODE = 19;
         public const uint SM_SIGNAL_F1_ACK = 20;
@@ -53,12 +54,16 @@ namespace Idea.Conveyor.Core.Extensions
         }
 
         /// <summary>
-        /// Polls every 500 ms until RAM address 241 holds 0xF1, with no timeout.
+        /// Polls every 500 ms until RAM address 241 holds 0xF1; throws a TimeoutException when it
+        /// does not within the timeout.
         /// </summary>
-        public static async Task WaitF1Request(this IStateMachine stateMachine)
+        public static async Task WaitF1Request(this IStateMachine stateMachine, int timeoutMs = F1_WAIT_TIMEOUT_MS)
         {
+            var deadline = DateTime.UtcNow.AddMilliseconds(timeoutMs);
             while (stateMachine.ReadMemory(RAM_ADDR_F1) != 0xF1)
             {
+                if (DateTime.UtcNow >= deadline)
+                    throw new TimeoutException("The state machine did not enter F1 mode.");
                 await Task.Delay(500);
             }
         }

@@ -23,12 +23,19 @@ namespace Idea.Conveyor.Core.Helpers
                 return;
             }
             // The progress dialog stays indeterminate until the state machine reports that the
-            // request is complete, then stays open one more second before closing.
+            // request is complete, then stays open one more second before closing. It is closed
+            // too when the wait times out.
             var controller = await DialogCoordinator.Instance.ShowProgressAsync(conveyorService.Context, "Entering Bypass Mode", Resource.PleaseWait);
             controller.SetIndeterminate();
-            await stateMachine.WaitF1Request();
-            await Task.Delay(1000);
-            await controller.CloseAsync();
+            try
+            {
+                await stateMachine.WaitF1Request();
+                await Task.Delay(1000);
+            }
+            finally
+            {
+                await controller.CloseAsync();
+            }
         }
     }
 }

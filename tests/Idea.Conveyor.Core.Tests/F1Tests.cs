@@ -16,8 +16,12 @@ public class F1Tests : StationTest
     }
 
     [Fact]
-    public async Task WaitingForF1EndsOnceTheStateMachineIsInF1Mode()
+    public async Task WaitingForF1EndsOnceTheStateMachineIsInF1ModeAndFailsWhenItNeverIs()
     {
+        var timedOut = StateMachine.WaitF1Request(timeoutMs: 100);
+        Assert.Same(timedOut, await Task.WhenAny(timedOut, Task.Delay(5000)));
+        await Assert.ThrowsAsync<TimeoutException>(() => timedOut);
+
         var wait = StateMachine.WaitF1Request();
         await Task.Delay(100);
         Assert.False(wait.IsCompleted);
