@@ -260,15 +260,15 @@ public class ConveyorWindowViewModel : BindableBase
         try
         {
             Log.Debug("Move stepSERVO to {Distance}mm", DistanceToMove);
+            // Set before MoveToPosition runs, so a second click during that call is blocked by the
+            // IsMoving check and a stop is not ignored.
+            IsMoving = true;
             await Task.Run(() =>
             {
                 _appliedMotionController.MoveToPosition(adaptedDistance);
             });
-            // Set only after MoveToPosition returns, so a second click during that call is not
-            // blocked by the IsMoving check.
-            IsMoving = true;
             // Polls every 50 ms until the controller reports no motion; errors while polling are
-            // swallowed and the loop retries at once.
+            // swallowed and the loop retries after the same pause.
             while (true)
             {
                 try
@@ -277,11 +277,11 @@ public class ConveyorWindowViewModel : BindableBase
                     {
                         break;
                     }
-                    await Task.Delay(50);
                 }
                 catch (Exception)
                 {
                 }
+                await Task.Delay(50);
             }
             Log.Debug("StepSERVO moved to {Distance}mm", DistanceToMove);
         }
