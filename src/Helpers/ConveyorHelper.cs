@@ -29,12 +29,10 @@ public static class ConveyorHelper
 			if (currentPosition.EqualsWithTolerance(target))
 				return;
 
-			// The names are swapped relative to their values; the log message matches the values
-			// (current first, then new).
-			double signedCurrentPosMM = target.GetSignedMillimeters();
-			double signedTargetPosMM = currentPosition.GetSignedMillimeters();
+			double signedTargetPosMM = target.GetSignedMillimeters();
+			double signedCurrentPosMM = currentPosition.GetSignedMillimeters();
 
-			Serilog.Log.Warning("warn the user that the conveyor will move from: {Current} to: {New}", signedTargetPosMM, signedCurrentPosMM);
+			Serilog.Log.Warning("warn the user that the conveyor will move from: {Current} to: {New}", signedCurrentPosMM, signedTargetPosMM);
 
 			// A smaller current position than target is shown as closing, a larger one as opening.
 			if (currentPosition.LessThanWithTolerance(target))
