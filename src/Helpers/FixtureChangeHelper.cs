@@ -130,12 +130,10 @@ namespace Idea.Conveyor.Core.Helpers
             Log.Verbose("Check clamps state with config: {Config}", input);
 
             var port = ControllerService.GetInputPort(input.DeviceType, input.DeviceIndex, input.Address);
-            // UpperMask feeds the left state and LowerMask the right state. FixtureClampState
-            // takes the lower clamp first, so they are handed over as (right, left).
-            bool leftState = (byte)(port & input.UpperMask) == input.UpperMask;
-            bool rightState = (byte)(port & input.LowerMask) == input.LowerMask;
+            bool upperState = (byte)(port & input.UpperMask) == input.UpperMask;
+            bool lowerState = (byte)(port & input.LowerMask) == input.LowerMask;
 
-            return new FixtureClampState(rightState, leftState);
+            return new FixtureClampState(lowerState, upperState);
         }
 
         public void InvokeLoadScriptFromService()
