@@ -10,11 +10,11 @@ namespace Idea.Conveyor.Core.SettingsHooks;
 /// </summary>
 public class FlashFuncFixtureSettingsHook : ISettingsHook
 {
-	private IStateMachine am;
+	private IStateMachine stateMachine;
 
 	public FlashFuncFixtureSettingsHook(IStateMachine stateMachine)
 	{
-		am = stateMachine;
+		this.stateMachine = stateMachine;
 	}
 
 
@@ -31,7 +31,7 @@ public class FlashFuncFixtureSettingsHook : ISettingsHook
 	public Task OnSettingsSaved()
 	{
 		// Without this call, saved values would reach the hardware only on a later update.
-		am.UpdateRamSettings();
+		stateMachine.UpdateRamSettings();
 		return Task.CompletedTask;
 	}
 }
