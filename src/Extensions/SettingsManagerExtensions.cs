@@ -11,12 +11,12 @@ namespace Idea.Conveyor.Core.Extensions
         /// </summary>
         public static AppConveyorSettings GetConveyorSettings(this SettingsManager settingsManager)
         {
-            return settingsManager.GetNode<AppConveyorSettings>("conveyorSettings");
+            return settingsManager.GetNode<AppConveyorSettings>(AppConveyorSettings.NodeName);
         }
 
         public static AppFixtureSettings GetFixtureSettings(this SettingsManager settingsManager)
         {
-            return settingsManager.GetNode<AppFixtureSettings>("fixtureSettings");
+            return settingsManager.GetNode<AppFixtureSettings>(AppFixtureSettings.NodeName);
         }
     }
 }

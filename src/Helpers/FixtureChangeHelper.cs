@@ -49,7 +49,7 @@ namespace Idea.Conveyor.Core.Helpers
         {
             // Throws when the "conveyorSettings" node is missing, so a fixture change never starts
             // with an unknown conveyor width.
-            var conveyorSettings = SettingsManager.Instance.GetNode<AppConveyorSettings>("conveyorSettings")
+            var conveyorSettings = SettingsManager.Instance.GetNode<AppConveyorSettings>(AppConveyorSettings.NodeName)
                 ?? throw new Exception("No app conveyor settings found");
             ConveyorTargetLengthProvider provider = ConveyorTargetLengthProvider.Create(conveyorSettings.FixtureChangeConveyorLength);
 

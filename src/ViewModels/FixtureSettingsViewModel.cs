@@ -21,12 +21,12 @@ public class FixtureSettingsViewModel(SettingsService settingsService) :  Settin
     public override Task LoadDataTask()
     {
         // Replaces the bound instance with the stored node.
-        AppFixtureSettings = SettingsManager.Instance.GetNode<AppFixtureSettings>("fixtureSettings");
+        AppFixtureSettings = SettingsManager.Instance.GetNode<AppFixtureSettings>(AppFixtureSettings.NodeName);
         return Task.CompletedTask;
     }
     public override Task SaveDataTask()
     {
-        SettingsManager.Instance.SetNode("fixtureSettings", AppFixtureSettings);
+        SettingsManager.Instance.SetNode(AppFixtureSettings.NodeName, AppFixtureSettings);
         return Task.CompletedTask;
     }
 }
