@@ -1,3 +1,4 @@
+using Idea.Conveyor.Core.Helpers;
 using Idea.Conveyor.Core.Settings;
 using IDEA.Hardware.Interfaces;
 using IDEA.CommonModels.Interfaces;
@@ -27,8 +28,8 @@ namespace Idea.Conveyor.Core.Extensions
         public const uint SM_SIGNAL_F1_NACK = 21;
         public const uint SM_SIGNAL_F1_MODE_HAS_EXITED = 22;
 
-        private const int SM_SIGNAL_F1_ENTER_REQ = 136;
-        private const int SM_SIGNAL_F1_EXIT_REQ = 137;
+        private const uint SM_SIGNAL_F1_ENTER_REQ = 136;
+        private const uint SM_SIGNAL_F1_EXIT_REQ = 137;
 
         // Reinitializes the SM device
         public static async Task ReinitializeSMAsync(this IStateMachine stateMachine)
@@ -43,14 +44,14 @@ namespace Idea.Conveyor.Core.Extensions
         }
 
         /// <summary>
-        /// Reads the same "Enter Bypass Mode?" parameter as FlashBypassHelper.ColumnName. A true
-        /// value sends the enter request and false sends the exit request.
+        /// Reads the model's FlashBypassHelper.ColumnName parameter. A true value sends the enter
+        /// request and false sends the exit request.
         /// </summary>
         public static void SendF1Request(this IStateMachine stateMachine, ITEModelDataProvider modelProvider)
         {
-            int msg = modelProvider.ReadModelParameters<bool>("Enter Bypass Mode?") ? SM_SIGNAL_F1_ENTER_REQ : SM_SIGNAL_F1_EXIT_REQ;
+            uint msg = modelProvider.ReadModelParameters<bool>(FlashBypassHelper.ColumnName) ? SM_SIGNAL_F1_ENTER_REQ : SM_SIGNAL_F1_EXIT_REQ;
 
-            stateMachine.SendCustomSignal((uint)msg, 0);
+            stateMachine.SendCustomSignal(msg, 0);
         }
 
         /// <summary>
