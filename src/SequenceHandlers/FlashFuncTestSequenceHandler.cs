@@ -28,7 +28,7 @@ public class FlashFuncTestSequenceHandler
 										IScriptChangerService scriptChangerService,
 										object owner)
 	{
-		ArgumentNullException.ThrowIfNull(owner, "owner");
+		ArgumentNullException.ThrowIfNull(owner);
 		_owner = owner;
 		TestManagerService = testManagerService;
 		ScriptChangerService = scriptChangerService;
@@ -48,20 +48,20 @@ public class FlashFuncTestSequenceHandler
 	/// </summary>
 	private async void SMEventCustomSignal(IStateMachine sender, int nest, uint signal)
 	{
-		MetroDialogSettings e;
+		MetroDialogSettings dialogSettings;
 		bool mode;
 		// The raw uint is cast to the enum; signals not listed are ignored.
 		switch ((StateMachineSignals)signal)
 		{
 			case StateMachineSignals.F1ModeDetectedCustom:
-				e = new MetroDialogSettings
+				dialogSettings = new MetroDialogSettings
 				{
 					AffirmativeButtonText = Resource.Yes,
 					NegativeButtonText = Resource.No
 				};
 				// Closing the dialog any way other than Yes counts as declining, so the mode is
 				// set false.
-				mode = await DialogCoordinator.Instance.ShowMessageAsync(_owner, Resource.F1Mode, Resource.F1ModeAsk, MessageDialogStyle.AffirmativeAndNegative, e) == MessageDialogResult.Affirmative;
+				mode = await DialogCoordinator.Instance.ShowMessageAsync(_owner, Resource.F1Mode, Resource.F1ModeAsk, MessageDialogStyle.AffirmativeAndNegative, dialogSettings) == MessageDialogResult.Affirmative;
 				// The answer is always sent back, including false, so the state machine is not
 				// left waiting on the operator.
 				sender.SetF1ModeState(mode);
