@@ -68,7 +68,7 @@ namespace Idea.Conveyor.Core.Utilities
                 if (targetLength < minLength)
                 {
                     Log.Debug("Min open length condition NOT met.");
-                    errMessage = Idea.Conveyor.Core.Properties.Resource.ConveyorOutOfRangeLength ?? "";
+                    errMessage = Resource.ConveyorOutOfRangeLength ?? "";
                     return false;
                 }
 

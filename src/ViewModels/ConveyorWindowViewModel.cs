@@ -114,7 +114,7 @@ public class ConveyorWindowViewModel : BindableBase
         BaseLength = SettingsManager.Instance.GetNode<AppConveyorSettings>(AppConveyorSettings.NodeName).ConveyorBaseLength;
         _mutex = new SemaphoreSlim(1, 1);
 
-        AppliedMotionService service = IDEA.Hardware.Services.DeviceServiceManager
+        AppliedMotionService service = DeviceServiceManager
             .Instance
             .GetService<AppliedMotionService>();
 

@@ -11,11 +11,11 @@ namespace Idea.Conveyor.Core.ViewModels;
 /// </summary>
 public class FixtureSettingsViewModel(SettingsService settingsService) :  SettingsViewModelBase("Fixture", settingsService)
 {
-    private AppFixtureSettings _appfixtureSettings;
+    private AppFixtureSettings _appFixtureSettings;
     public AppFixtureSettings AppFixtureSettings
     {
-        get { return _appfixtureSettings; }
-        set { SetProperty(ref _appfixtureSettings, value); }
+        get { return _appFixtureSettings; }
+        set { SetProperty(ref _appFixtureSettings, value); }
     }
 
     public override Task LoadDataTask()
