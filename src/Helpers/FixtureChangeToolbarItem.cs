@@ -43,7 +43,7 @@ namespace Idea.Conveyor.Core.Helpers
         private static string BuildFixtureMessage(FixtureInsertedState state) =>
             state.LowerState ? Resource.FixtureInsertUpper : Resource.FixtureInsertLower;
 
-        private static string BuildeClampMessage(FixtureClampState state) =>
+        private static string BuildClampMessage(FixtureClampState state) =>
             state.LowerState ? Resource.FixtureClampUpper : Resource.FixtureClampLower;
 
         private async Task CheckFixturesInserted()
@@ -97,7 +97,7 @@ namespace Idea.Conveyor.Core.Helpers
                         await DialogCoordinator.Instance.ShowMessageAsync(
                             owner,
                             Resource.FixtureClampError,
-                            BuildeClampMessage(clampState));
+                            BuildClampMessage(clampState));
                         continue;
                     }
                 }

@@ -45,8 +45,8 @@ namespace Idea.Conveyor.Core.Utilities
         {
             // The model's length is looked up through ConveyorService and then checked like a
             // fixed distance.
-            double conveyerLength = ConveyorService.GetConveyorLengthForModel(modelProvider);
-            return IsValidConveyorLength(conveyerLength, out errMessage);
+            double conveyorLength = ConveyorService.GetConveyorLengthForModel(modelProvider);
+            return IsValidConveyorLength(conveyorLength, out errMessage);
         }
 
         /// <summary>
